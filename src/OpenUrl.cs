@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class OpenUrl : MonoBehaviour {
+	public string httpURL;
+	public void OpenURL(){
+		Application.OpenURL (httpURL);
+	}
+}
