@@ -38,6 +38,13 @@ namespace UnityEngine
             set { Application.dataPath = value; Directory.CreateDirectory(value); PlayerPrefs.Load(); }
         }
 
+        /// <summary>Any live object by name, active or not: the active one first.</summary>
+        public static GameObject FindAny(string name) =>
+            objects.Where(o => o.name == name).OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault();
+
+        public static IEnumerable<T> All<T>() where T : Component =>
+            objects.ToList().SelectMany(o => o.components.OfType<T>()).Where(c => !c.destroyed);
+
         public static void RegisterScene(int index, string name, Action build) => scenes[index] = (name, build);
 
         /// <summary>Drops every object and timer, as a fresh start of the program.</summary>

@@ -104,7 +104,8 @@ namespace UnityEngine
         static float Wrap(float a)
         {
             a = (float)Math.Round(a, 4) % 360;
-            return a < 0 ? a + 360 : a;
+            if (a < 0) a += 360;
+            return a == 0 || a == 360 ? 0 : a;
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the game as the example does, on a fresh save, with the server stand-in in this process.</summary>
+static class Game
+{
+    static bool serverUp;
+    public static StringWriter Output;
+
+    public static void Start(Action<string> before = null)
+    {
+        if (!serverUp)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            new GameServer(port, Path.Combine(AppContext.BaseDirectory, "codes.txt")).Start();
+            Environment.SetEnvironmentVariable("http_proxy", "http://localhost:" + port);
+            serverUp = true;
+        }
+        Engine.Reset();
+        Engine.DataPath = Path.Combine(Path.GetTempPath(), "rcgame-test-" + Guid.NewGuid().ToString("N"));
+        Output = new StringWriter();
+        Console.SetOut(Output);
+        Host.Start();
+    }
+
+    public static void Run(params string[] commands)
+    {
+        foreach (string c in commands) Host.Run(c);
+    }
+
+    public static T Find<T>(string name) where T : Component => Engine.FindAny(name).GetComponent<T>();
+    public static string Text(string name) => Find<UnityEngine.UI.Text>(name).text;
+    public static bool Shown(string name) => Engine.FindAny(name).activeInHierarchy;
+}
