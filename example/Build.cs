@@ -53,9 +53,16 @@ public static class Build
 
     public static Text Label(string name, Transform parent) => Obj(name, parent).AddComponent<Text>();
 
+    static readonly HashSet<GameObject> hiddenRoots = new HashSet<GameObject>();
+
+    /// <summary>Objects the scene holds inactive.</summary>
     public static void Hide(params GameObject[] objects)
     {
-        foreach (GameObject go in objects) go.SetActive(false);
+        foreach (GameObject go in objects)
+        {
+            go.SetActive(false);
+            if (roots.Contains(go)) hiddenRoots.Add(go);
+        }
     }
 
     public static Mesh Mesh(string name, float x = 1, float y = 1, float z = 1) =>
@@ -74,16 +81,18 @@ public static class Build
         return cam;
     }
 
-    /// <summary>Fills every unset inspector reference with a new object named after the field, then
-    /// activates the scene's root objects in the order they were made.</summary>
+    /// <summary>Fills every unset inspector reference of the scene's objects (templates are wired by
+    /// hand) with a new object named after the field, then activates the scene's root objects in the
+    /// order they were made.</summary>
     public static void Done()
     {
-        foreach (GameObject root in roots.ToList())
+        foreach (GameObject root in roots.Where(r => !r.name.StartsWith("Prefab")).ToList())
             foreach (MonoBehaviour mb in root.GetComponentsInChildrenAll<MonoBehaviour>())
                 Fill(mb);
-        foreach (GameObject root in roots.Where(r => !r.name.StartsWith("Prefab")))
+        foreach (GameObject root in roots.Where(r => !r.name.StartsWith("Prefab") && !hiddenRoots.Contains(r)))
             root.SetActive(true);
         roots.Clear();
+        hiddenRoots.Clear();
     }
 
     static T[] GetComponentsInChildrenAll<T>(this GameObject go)

@@ -73,7 +73,7 @@ public static class Host
         {
             Vector3 p = cam.WorldToScreenPoint(target.transform.position);
             if (p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) continue;
-            if (Physics.Raycast(cam.ScreenPointToRay(p), out RaycastHit hit, 1000, ~0) && hit.collider.gameObject == target)
+            if (Physics.Raycast(cam.ScreenPointToRay(p), out RaycastHit hit, 1000, 1 << target.layer) && hit.collider.gameObject == target)
             {
                 p.z = 0;
                 Input.SetMouse(p, true);

@@ -155,9 +155,7 @@ public static partial class Scenes
 
         editor.share = Obj("Sharing").AddComponent<SharingSystem>();
         editor.screenShotCam = Obj("ScreenShotCam", editCam.transform);
-        Hide(editor.screenShotCam);
-        editCam.SetActive(false);
-        controls.SetActive(false);
+        Hide(editor.screenShotCam, editCam, controls);
 
         GameObject namePanel = Obj("NamePanel");
         UserName userName = namePanel.AddComponent<UserName>();

@@ -62,7 +62,12 @@ namespace UnityEngine
         bool owned;
         public bool enabled { get => _enabled; set => _enabled = value; }
 
-        public Material sharedMaterial { get => _shared[0]; set { _shared = new[] { value }; owned = false; } }
+        /// <summary>The first material; the others stay.</summary>
+        public Material sharedMaterial
+        {
+            get => _shared[0];
+            set { _shared = (Material[])_shared.Clone(); _shared[0] = value; owned = false; }
+        }
 
         /// <summary>The renderer's own copy, made the first time it is read.</summary>
         public Material material
