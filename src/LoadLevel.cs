@@ -167,6 +167,7 @@ public class LoadLevel : MonoBehaviour
     public void UnSerializeTemp()
     {
         data = PlayerPrefs.GetString("tempLevel");
+        PlayerPrefs.SetInt("UseTemp", 1);
 
 
         if (data != string.Empty)
