@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// The engine's part: registers the scene builders, loads scene 0, runs frames and reads one
@@ -91,6 +92,7 @@ public static class Host
     {
         GameObject button = GameObject.Find(name);
         if (button == null || !Build.buttons.ContainsKey(name)) { Console.WriteLine(name + " is not a shown button"); return; }
+        foreach (EventSystem system in Engine.All<EventSystem>()) system.currentSelectedGameObject = button;
         Input.SetMouse(PressPoint, true);
         if (Build.downs.TryGetValue(name, out Action down)) down();
         Engine.RunFrames(frames);

@@ -176,7 +176,63 @@ public static partial class Scenes
         ads.coinText = editor.coins;
         Button("WatchAd", ads.transform, ads.ShowVideoAd);
         Button("PlainAd", ads.transform, ads.ShowAd);
+        Settings(menuRoot.transform, uiCam, code.source = namePanel.AddComponent<AudioSource>());
         Done();
+    }
+
+    /// <summary>The options menu with its music and sound toggles, the music that lives across
+    /// scenes, and the small settings scripts of the main menu.</summary>
+    static void Settings(Transform menu, Camera uiCam, AudioSource codeSound)
+    {
+        GameObject options = Obj("OptionsMenu");
+        SettingToggle Toggle(string name, string pref)
+        {
+            SettingToggle toggle = Obj(name, options.transform).AddComponent<SettingToggle>();
+            toggle.playerPref = pref;
+            toggle.onToggle = Button(name + "On", toggle.transform, toggle.Click);
+            toggle.offToggle = Button(name + "Off", toggle.transform, toggle.Click);
+            toggle.offToggle.SetActive(false);
+            return toggle;
+        }
+        SettingToggle musicToggle = Toggle("MusicSetting", "Music");
+        musicToggle.optionsMenu = options;
+        Toggle("SoundSetting", "SoundFX");
+        GameObject musicObject = Obj("Music Source");
+        Music music = musicObject.AddComponent<Music>();
+        music.source = musicObject.AddComponent<AudioSource>();
+        music.musicSet = musicToggle;
+        musicToggle.extra = musicObject;
+        foreach (bool open in new[] { true, false })
+        {
+            ButtonEnable show = menu.gameObject.AddComponent<ButtonEnable>();
+            show.target = options;
+            show.enable = open;
+            Button(open ? "Options" : "OptionsClose", open ? menu : options.transform, show.Click);
+        }
+
+        GameObject settings = Obj("Settings");
+        settings.AddComponent<SoundSetting>().sources = new[] { codeSound };
+        settings.AddComponent<SetFPS>().FPS = 60;
+        settings.AddComponent<SetResolution>();
+        Screenshots shots = settings.AddComponent<Screenshots>();
+        shots.supersize = 1;
+        shots.filePath = "Screenshots";
+        OpenUrl url = settings.AddComponent<OpenUrl>();
+        url.httpURL = "https://rcgame.example/about";
+        Button("Website", settings.transform, url.OpenURL);
+        ButtonClicks clicks = settings.AddComponent<ButtonClicks>();
+        clicks.system = Obj("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        clicks.source = settings.AddComponent<AudioSource>();
+        ShowPrefInt coins = settings.AddComponent<ShowPrefInt>();
+        coins.target = Label("CoinCounter", menu);
+        coins.pref = "Coins";
+
+        NGUIInput entry = Obj("TextEntry").AddComponent<NGUIInput>();
+        entry.UIText = Label("EntryText", entry.transform);
+        entry.textBox = Box("TextBox", menu, -6, 4, 0);
+        entry.saveButton = Box("TextSave", menu, -4, 4, 0);
+        entry.UICam = uiCam;
+        entry.characterLimit = 10;
     }
 
     /// <summary>A colour picker: a square surface with a gradient texture, seen by the garage camera.</summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static Build;
@@ -150,6 +151,9 @@ public static partial class Scenes
         editor.finishWarningClose = Button("FinishWarningClose", editor.finishWarning.transform, editor.OnClick);
         editor.test = Button("TestDrive", null, editor.OnClick);
         editor.driveEditButton = editor.test.GetComponent<Image>();
+        RotTester rot = car.controls.gameObject.AddComponent<RotTester>();
+        rot.target = car.controls.transform;
+        rot.baseT = Obj("RotBase", car.root.transform).transform;
         Hide(editor.pieceGrid, editor.modGrid, editor.raceControls, editor.saveMenu, editor.warningMenu, editor.finishWarning);
         Done();
     }
@@ -251,7 +255,100 @@ public static partial class Scenes
         stunts.textDisplay = Obj("StuntDisplay", ui);
         stunts.infoText = Obj("StuntInfo", stunts.textDisplay.transform).AddComponent<TextMesh>();
         stunts.coinText = Obj("StuntCoinText", stunts.textDisplay.transform).AddComponent<TextMesh>();
+        Effects(car, followCam, cams, kit);
         Hide(timer.endRace, voteMenu, pause.pauseMenu, pause.controlsMenu, pause.voteButton, board.baseTile, stunts.textDisplay, ghost.replayUser.gameObject);
         Done();
+    }
+
+    /// <summary>The scripts that move, scale, colour or sound parts of the car, its wheels, the
+    /// cameras and the track.</summary>
+    static void Effects(Car car, GameObject followCam, CamSwitcher cams, LevelEditor kit)
+    {
+        Controls controls = car.controls;
+        Transform main = controls.transform, chassis = controls.carTypes[0].transform;
+        Transform Tire(string side) => chassis.GetComponentsInChildren<Rigidbody>().First(r => r.name == "Tire" + side).transform;
+        Rigidbody mainRigid = controls.mainRigidbody;
+
+        StabilityAids aids = main.gameObject.AddComponent<StabilityAids>();
+        aids.mainRigidbody = mainRigid;
+        aids.useAntiSpin = true; aids.counterActRotate = -0.5f; aids.spinOutSens = 2;
+        aids.useAutoStraight = true; aids.goingStraightSens = 1; aids.keepStraightForce = 0.01f; aids.speedForceIncrease = 0.1f;
+        aids.userInput = car.input;
+        aids.normalRotation = controls.normalRotation = Obj("NormalRotation", main).transform;
+        foreach (string slider in new[] { "ThrottleSlider", "SteeringSlider" })
+        {
+            CenterSlider center = Obj(slider, null).AddComponent<CenterSlider>();
+            center.slider = center.gameObject.AddComponent<Slider>();
+            center.input = car.input;
+            if (slider[0] == 'T') car.input.throttleSlider = center.slider; else car.input.steeringSlider = center.slider;
+        }
+
+        AarmRotation arm = Obj("ArmFL", chassis).AddComponent<AarmRotation>();
+        arm.target = Tire("FL"); arm.rotateRate = 5; arm.amplifier = 10;
+        RearHub hub = Obj("HubBR", chassis).AddComponent<RearHub>();
+        hub.thisTrans = hub.transform; hub.target = Tire("BR");
+        CheckCollision contact = Tire("FR").gameObject.AddComponent<CheckCollision>();
+        TireTracks trail = Tire("BL").gameObject.AddComponent<TireTracks>();
+        trail.trail = Obj("Trail", Tire("BL")).AddComponent<TrailRenderer>();
+        NewTracks tracks = Obj("TrackMaker", Tire("BR")).AddComponent<NewTracks>();
+        tracks.skidM = Obj("Skidmarks").AddComponent<Skidmarks>();
+        tracks.pos = Tire("BR"); tracks.rigid = mainRigid; tracks.width = 0.3f; tracks.rayLength = 1.5f; tracks.mask = 1;
+        tracks.tireNoises = tracks.gameObject.AddComponent<AudioSource>();
+        tracks.pitchRange = 0.1f; tracks.useParticles = true; tracks.particleDist = 0.5f;
+        tracks.emitter = Obj("Dust", null).AddComponent<ParticleSystem>();
+        MotorSound motor = main.gameObject.AddComponent<MotorSound>();
+        motor.parent = mainRigid; motor.rcControls = controls;
+        motor.wheels = chassis.GetComponentsInChildren<Rigidbody>();
+        motor.source1 = Obj("MotorSource", main).AddComponent<AudioSource>();
+        motor.source2 = Obj("RollingSource", main).AddComponent<AudioSource>();
+        motor.rollingVolumeMult = 0.05f; motor.rollingPitchMult = 0.05f; motor.pitchMult = 1; motor.pitchStart = 0.8f; motor.volumeMult = 0.5f;
+        SteeringSound steer = main.gameObject.AddComponent<SteeringSound>();
+        steer.rcControls = controls; steer.pitchRange = 0.1f;
+        steer.steeringSource = Obj("SteeringSource", main).AddComponent<AudioSource>();
+
+        Position follow = followCam.AddComponent<Position>();
+        follow.target = main; follow.targetRig = mainRigid;
+        follow.offset = new Vector3(0, 0, -10); follow.height = 8; follow.lerpSpeed = 5; follow.limit = new Vector3(20, 0, 20);
+        SeeThroughStuff see = followCam.AddComponent<SeeThroughStuff>();
+        see.target = main; see.mask = 1;
+        see.mainMaterial = kit.mainMaterial;
+        see.renderers = new MeshRenderer[8];
+        see.old = new MeshRenderer[8];
+        LocalFollow shadowFollow = Obj("ShadowAnchor", null).AddComponent<LocalFollow>();
+        shadowFollow.target = main; shadowFollow.targetRigid = mainRigid; shadowFollow.distance = 0.1f;
+        ShadowTest shadow = shadowFollow.gameObject.AddComponent<ShadowTest>();
+        shadow.target1 = Tire("FL"); shadow.target2 = Tire("BR"); shadow.middle = main;
+        shadow.shadow1 = Obj("Shadow", null).transform; shadow.layerMask = 1; shadow.rotate = true;
+        LookAtWithOffset look = controls.flipOverAnim.AddComponent<LookAtWithOffset>();
+        look.selectiveLook = Vector3.one;
+        SetFlipAnimCam flipCam = controls.flipOverAnim.AddComponent<SetFlipAnimCam>();
+        flipCam.camSetting = cams; flipCam.lookTarget = look;
+        look.target = cams.cameras[0].transform;
+        MoveTo banner = Obj("StartBanner", null, 0, 10, 0).AddComponent<MoveTo>();
+        banner.delay = 1; banner.time = 2; banner.stopDelay = 4; banner.position = new Vector3(0, 5, 0);
+
+        GameObject booster = kit.modifierPieces[0].modifiers[0];
+        TextureScroll scroll = booster.AddComponent<TextureScroll>();
+        scroll.renderer = booster.GetComponent<MeshRenderer>(); scroll.offsetAmount = 0.05f;
+
+        // A wheel-collider test car and a spinning wheel, driven by the same input.
+        GameObject testCar = Obj("WheelColliderCar", null, 200, 0, 0);
+        WheelColliderControls wheelCar = testCar.AddComponent<WheelColliderControls>();
+        wheelCar.userInput = car.input; wheelCar.maxMotorTorque = 400; wheelCar.maxSteeringAngle = 30; wheelCar.maxBrakeTorque = 400;
+        wheelCar.axleInfos = new System.Collections.Generic.List<AxleInfo>();
+        for (int a = 0; a < 2; a++)
+            wheelCar.axleInfos.Add(new AxleInfo
+            {
+                leftWheel = Obj("WheelL" + a, testCar.transform, -1, 0, a * 2).AddComponent<WheelCollider>(),
+                rightWheel = Obj("WheelR" + a, testCar.transform, 1, 0, a * 2).AddComponent<WheelCollider>(),
+                visualLeftWheel = Obj("VisualL" + a, testCar.transform).transform,
+                visualRightWheel = Obj("VisualR" + a, testCar.transform).transform,
+                motor = a == 1, steering = a == 0
+            });
+        GameObject spinner = Obj("MotionWheel", null, 210, 0, 0);
+        spinner.AddComponent<Rigidbody>().isKinematic = false;
+        ExampleWheelController wheel = spinner.AddComponent<ExampleWheelController>();
+        wheel.acceleration = 1;
+        wheel.motionVectorRenderer = spinner.AddComponent<MeshRenderer>();
     }
 }

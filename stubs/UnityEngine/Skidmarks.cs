@@ -6,14 +6,14 @@ public class Skidmarks : MonoBehaviour
 {
     public int maxMarks = 1024;
 
-    public struct Mark
+    struct Mark
     {
         public Vector3 position, normal;
         public float intensity, width;
         public int lastIndex;
     }
 
-    public Mark[] marks;
+    Mark[] marks;
     int next;
 
     /// <summary>Adds a mark and returns its index; lastIndex -1 starts a new strip.</summary>
