@@ -46,13 +46,13 @@ public static class Host
             {
                 case "quit": return false;
                 case "frames": Engine.RunFrames(int.Parse(w[1])); break;
-                case "click": Click(w[1]); break;
+                case "click": Click(line.Trim().Substring(6)); break;
                 case "press": Press(w[1], w.Length > 2 ? int.Parse(w[2]) : 1); break;
                 case "drag": Drag(float.Parse(w[1]), float.Parse(w[2]), float.Parse(w[3]), float.Parse(w[4])); break;
                 case "key": Key(w[1], w.Length > 2 ? int.Parse(w[2]) : 1); break;
                 case "type": Type(line.Trim().Substring(5)); break;
                 case "move": Engine.FindAny(w[1]).transform.position = new Vector3(float.Parse(w[2]), float.Parse(w[3]), float.Parse(w[4])); Engine.Frame(); break;
-                case "show": Show(w[1]); break;
+                case "show": Show(line.Trim().Substring(5)); break;
                 case "pref": Console.WriteLine(w[1] + " = int " + PlayerPrefs.GetInt(w[1]) + ", float " + PlayerPrefs.GetFloat(w[1]) + ", string \"" + PlayerPrefs.GetString(w[1]) + "\""); break;
                 case "scene": Application.LoadLevel(int.Parse(w[1])); Engine.RunFrames(2); break;
                 default: Console.WriteLine("Unknown command: " + w[0]); break;
@@ -122,11 +122,11 @@ public static class Host
         Engine.Frame();
     }
 
-    /// <summary>Typed text reaches the scripts' keyboard input and the shown text field.</summary>
+    /// <summary>Typed text reaches the scripts' keyboard input, and replaces the text of the shown text field.</summary>
     public static void Type(string text)
     {
         InputField field = Engine.All<InputField>().FirstOrDefault(f => f.gameObject.activeInHierarchy);
-        if (field != null) field.text += text;
+        if (field != null) field.text = text;
         Input.Type(text);
         Engine.Frame();
     }

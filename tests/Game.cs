@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,9 +28,25 @@ static class Game
         }
         Engine.Reset();
         Engine.DataPath = Path.Combine(Path.GetTempPath(), "rcgame-test-" + Guid.NewGuid().ToString("N"));
+        Restart();
+    }
+
+    /// <summary>Quits and starts again on the same save.</summary>
+    public static void Restart()
+    {
+        Engine.Reset();
+        Engine.DataPath = Engine.DataPath;
         Output = new StringWriter();
         Console.SetOut(Output);
         Host.Start();
+    }
+
+    public static int Count(string text)
+    {
+        string all = Output.ToString();
+        int n = 0;
+        for (int i = all.IndexOf(text); i >= 0; i = all.IndexOf(text, i + 1)) n++;
+        return n;
     }
 
     public static void Run(params string[] commands)
@@ -38,6 +55,8 @@ static class Game
     }
 
     public static T Find<T>(string name) where T : Component => Engine.FindAny(name).GetComponent<T>();
-    public static string Text(string name) => Find<UnityEngine.UI.Text>(name).text;
+    public static string Text(string name) => Find<Text>(name).text;
+    public static int Int(string key) => PlayerPrefs.GetInt(key);
+    public static string Str(string key) => PlayerPrefs.GetString(key);
     public static bool Shown(string name) => Engine.FindAny(name).activeInHierarchy;
 }

@@ -130,7 +130,11 @@ namespace UnityEngine
     {
         internal readonly string className;
         internal readonly List<(string method, object[] args)> calls = new List<(string, object[])>();
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            this.className = className;
+            if (args.Length > 0) calls.Add(("new", args));
+        }
 
         public T Call<T>(string method, params object[] args)
         {
