@@ -97,6 +97,22 @@ public static partial class Scenes
         return car;
     }
 
+    static PauseMenu Pause(Transform parent, Timer timer, LoadLevel loader)
+    {
+        PauseMenu pause = Obj("Pause", parent).AddComponent<PauseMenu>();
+        pause.time = timer;
+        pause.level = loader;
+        pause.pauseButton = Button("PauseButton", pause.transform, pause.OnClick);
+        pause.pauseMenu = Obj("PauseMenu", pause.transform);
+        pause.resume = Button("Resume", pause.pauseMenu.transform, pause.OnClick);
+        pause.home = Button("Home", pause.pauseMenu.transform, pause.OnClick);
+        pause.leaderButton = Button("LeaderboardButton", pause.pauseMenu.transform, pause.OnClick);
+        pause.controlsButton = Button("ControlsButton", pause.pauseMenu.transform, pause.OnClick);
+        pause.controlsMenu = Obj("ControlsMenu", pause.transform);
+        Hide(pause.pauseMenu, pause.controlsMenu);
+        return pause;
+    }
+
     static void EditorScene()
     {
         CarParts parts = Parts("CarParts");
@@ -129,6 +145,7 @@ public static partial class Scenes
         editor.editorUI = Obj("EditorUI");
         editor.raceControls = Obj("RaceControls");
         editor.grid = Obj("Grid");
+        Pause(editor.raceControls.transform, null, loader);
         Transform ui = editor.editorUI.transform;
         foreach (string name in new[] { "pieceLeft", "pieceRight", "modLeft", "modRight", "rotate", "moveUp", "moveDown", "scaleUp", "scaleDown" })
         {
@@ -233,16 +250,7 @@ public static partial class Scenes
         timer.onlineScore = scores;
         timer.startMenu = startMenu;
 
-        PauseMenu pause = Obj("Pause").AddComponent<PauseMenu>();
-        pause.time = timer;
-        pause.level = loader;
-        pause.pauseButton = Button("PauseButton", pause.transform, pause.OnClick);
-        pause.pauseMenu = Obj("PauseMenu", pause.transform);
-        pause.resume = Button("Resume", pause.pauseMenu.transform, pause.OnClick);
-        pause.home = Button("Home", pause.pauseMenu.transform, pause.OnClick);
-        pause.leaderButton = Button("LeaderboardButton", pause.pauseMenu.transform, pause.OnClick);
-        pause.controlsButton = Button("ControlsButton", pause.pauseMenu.transform, pause.OnClick);
-        pause.controlsMenu = Obj("ControlsMenu", pause.transform);
+        PauseMenu pause = Pause(null, timer, loader);
         pause.voteButton = Button("Vote", pause.pauseMenu.transform, pause.OnClick);
         pause.voteMenu = voteMenu;
         pause.startMenu = startMenuObject;
@@ -256,7 +264,7 @@ public static partial class Scenes
         stunts.infoText = Obj("StuntInfo", stunts.textDisplay.transform).AddComponent<TextMesh>();
         stunts.coinText = Obj("StuntCoinText", stunts.textDisplay.transform).AddComponent<TextMesh>();
         Effects(car, followCam, cams, kit);
-        Hide(timer.endRace, voteMenu, pause.pauseMenu, pause.controlsMenu, pause.voteButton, board.baseTile, stunts.textDisplay, ghost.replayUser.gameObject);
+        Hide(timer.endRace, voteMenu, pause.voteButton, board.baseTile, stunts.textDisplay, ghost.replayUser.gameObject);
         Done();
     }
 

@@ -5,11 +5,12 @@ using Xunit;
 
 public class LevelTests
 {
-    /// <summary>Builds a track in the editor: the finish where the editor opens, a checkpoint with a
-    /// booster on the piece above it, saved under the title.</summary>
+    /// <summary>Builds a track in the editor: the finish where the editor opens at (-40, -40), a
+    /// checkpoint with a booster on the piece at (-40, -30), and a wall at (-40, -50), saved under the title.</summary>
     public static void MakeTrack(string title)
     {
         Game.Run("click Edit", "click MyLevels", "click BuildLevel", "frames 30", "press PieceCenter", "click 4",
+            "drag 960 384 0 0", "press PieceCenter", "click 3",
             "drag 960 696 0 0", "press CheckPointButton", "press ModRight", "press Save", "type " + title, "press SaveTitle", "scene 3", "click MyLevels");
     }
 
@@ -188,9 +189,13 @@ public class LevelTests
         Assert.True(Game.Shown("RcCar"));
         Assert.False(Game.Shown("EditorUI"));
         Assert.Equal(new Vector3(-40, 1, -30), Game.Find<Transform>("RcCar").position);
-        Game.Run("press TestDrive", "frames 3");
+        Game.Run("press PauseButton");
+        Assert.Equal(0, Time.timeScale);
+        Game.Run("press Resume", "frames 10", "press TestDrive", "frames 3");
         Assert.False(Game.Shown("RcCar"));
         Assert.Equal(view, Game.Find<Transform>("CameraMover").position);
         Assert.Equal("My\0Track\01", Game.Find<LoadLevel>("LevelLoader").thisLevel.title);
+        Game.Run("press TestDrive", "press PauseButton", "press Home", "frames 2");
+        Assert.Equal(3, Application.loadedLevel);
     }
 }
