@@ -28,8 +28,11 @@ public static class Host
 
     public static void Start()
     {
-        Screen.width = 1920;
-        Screen.height = 1080;
+        Screen.width = 2400;
+        Screen.height = 1200;
+        Physics.IgnoreLayerCollision(8, 8);
+        Shader.Add("Hidden/Post FX/Bloom");
+        Shader.Add("Hidden/Post FX/Uber Shader");
         Scenes.Register();
         Engine.LoadScene(0);
         Engine.RunFrames(2);

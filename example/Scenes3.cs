@@ -28,6 +28,7 @@ public static partial class Scenes
         bodyObject.layer = 8;
         MeshCollider bodyCollider = bodyObject.AddComponent<MeshCollider>();
         GameObject spoiler = Obj("Spoiler", bodyObject.transform, 0, 0.8f, 0.3f);
+        spoiler.layer = 8;
         GameObject drift = Obj("Drift", main.transform);
         Rigidbody driftRigid = drift.AddComponent<Rigidbody>();
         ConfigurableJoint drifter = drift.AddComponent<ConfigurableJoint>();

@@ -10,8 +10,8 @@ public class LevelTests
     public static void MakeTrack(string title)
     {
         Game.Run("click Edit", "click MyLevels", "click BuildLevel", "frames 30", "press PieceCenter", "click 4",
-            "drag 960 384 0 0", "press PieceCenter", "click 3",
-            "drag 960 696 0 0", "press CheckPointButton", "press ModRight", "press Save", "type " + title, "press SaveTitle", "scene 3", "click MyLevels");
+            "drag 1080 384 0 0", "press PieceCenter", "click 3",
+            "drag 1080 696 0 0", "press CheckPointButton", "press ModRight", "press Save", "type " + title, "press SaveTitle", "scene 3", "click MyLevels");
     }
 
     public static string Unique() => "T" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -131,7 +131,7 @@ public class LevelTests
     public void EditorChangesTheSelectedPieceAndWritesItIntoTheLevel()
     {
         Game.Start();
-        Game.Run("click Edit", "click MyLevels", "click BuildLevel", "frames 30", "drag 960 696 0 0");
+        Game.Run("click Edit", "click MyLevels", "click BuildLevel", "frames 30", "drag 1080 696 0 0");
         LoadLevel loader = Game.Find<LoadLevel>("LevelLoader");
         LevelPiece piece = loader.thisLevel.levelPieces[43];
         Assert.False(Game.Shown("PieceLeft"));
@@ -178,13 +178,13 @@ public class LevelTests
         Assert.True(Game.Shown("FinishWarning"));
         Game.Run("press FinishWarningClose", "press TestDrive");
         Assert.True(Game.Shown("FinishWarning"));
-        Game.Run("press FinishWarningClose", "drag 960 696 0 0", "press PieceCenter", "click 4", "press Save");
+        Game.Run("press FinishWarningClose", "drag 1080 696 0 0", "press PieceCenter", "click 4", "press Save");
         Assert.True(Game.Shown("SaveMenu"));
         Game.Run("type My_Track.1", "press SaveTitle");
         LoadLevel loader = Game.Find<LoadLevel>("LevelLoader");
         Assert.Equal("My\0Track\01", loader.thisLevel.title);
         Assert.False(Game.Shown("SaveMenu"));
-        Game.Run("drag 960 540 300 0", "press TestDrive", "frames 5");
+        Game.Run("drag 1080 540 300 0", "press TestDrive", "frames 5");
         Vector3 view = Game.Find<Transform>("CameraMover").position;
         Assert.True(Game.Shown("RcCar"));
         Assert.False(Game.Shown("EditorUI"));

@@ -107,6 +107,14 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
+        static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+
+        /// <summary>The layer collision matrix: pairs of layers whose colliders pass through each other.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignored.Add((layer1, layer2)); ignored.Add((layer2, layer1)); }
+            else { ignored.Remove((layer1, layer2)); ignored.Remove((layer2, layer1)); }
+        }
 
         static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int mask)
         {
@@ -147,7 +155,7 @@ namespace UnityEngine
                 var (amin, amax) = a.WorldBounds();
                 foreach (Collider b in live)
                 {
-                    if (a == b || b.attachedRigidbody == ra) continue;
+                    if (a == b || b.attachedRigidbody == ra || ignored.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     if (b.attachedRigidbody != null && now.Contains((b, a))) continue;
                     var (bmin, bmax) = b.WorldBounds();
                     if (amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y && amin.z <= bmax.z && amax.z >= bmin.z)
