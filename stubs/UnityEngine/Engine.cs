@@ -331,10 +331,9 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button == 0 && clickUp;
         public static bool GetKey(KeyCode key) => held.Contains(Name(key));
         public static bool GetKeyDown(string key) => downNow.Contains(key.ToLowerInvariant());
-        public static string Name(KeyCode key) => key switch
+        static string Name(KeyCode key) => key switch
         {
-            KeyCode.UpArrow => "up", KeyCode.DownArrow => "down", KeyCode.LeftArrow => "left", KeyCode.RightArrow => "right",
-            _ => key.ToString().ToLowerInvariant()
+            KeyCode.UpArrow => "up", KeyCode.DownArrow => "down", KeyCode.LeftArrow => "left", _ => "right"
         };
     }
 

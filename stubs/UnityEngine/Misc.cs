@@ -41,7 +41,6 @@ namespace UnityEngine
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         public string text { get; } = string.Empty;
         public string error { get; }
-        public bool isDone => true;
 
         public WWW(string url, WWWForm form)
         {
@@ -91,8 +90,8 @@ namespace UnityEngine
             public List<OptionData> options = new List<OptionData>();
             public int value;
             public Text captionText;
-            public bool shown;
-            public void Hide() => shown = false;
+            /// <summary>Closes the open option list; no list is drawn here.</summary>
+            public void Hide() { }
         }
     }
 

@@ -77,7 +77,6 @@ namespace UnityEngine
 
         public override bool Equals(object o) => o is Object other && this == other;
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name + " (" + GetType().Name + ")";
     }
 
     /// <summary>Copies what a scene file would hold: public or engine fields, with inner references remapped.</summary>
@@ -134,7 +133,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         /// <summary>A UI object gets a RectTransform in place of its Transform.</summary>
         public GameObject(string name, bool ui)

@@ -156,7 +156,6 @@ namespace UnityEngine
             return y * width + x;
         }
         public Color GetPixel(int x, int y) => pixels[Index(x, y)];
-        public void SetPixel(int x, int y, Color c) => pixels[Index(x, y)] = c;
         public Color[] GetPixels() => (Color[])pixels.Clone();
         public Color[] GetPixels(int mipLevel) => GetPixels();
         public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
