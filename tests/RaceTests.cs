@@ -69,6 +69,9 @@ public class RaceTests
         Lap(70, checkpoint: false);
         Assert.Equal((0, ""), (timer.laps, Game.Text("LastLap")));
         Game.Run("press RestartButton", "frames 20");
+        Lap(30);
+        Assert.Equal(0, timer.laps);
+        Game.Run("press RestartButton", "frames 20");
         Lap(70);
         Assert.Equal(1, timer.laps);
         float best = PlayerPrefs.GetFloat(Game.Find<LoadLevel>("LevelLoader").UID + "Time");
