@@ -59,4 +59,15 @@ static class Game
     public static int Int(string key) => PlayerPrefs.GetInt(key);
     public static string Str(string key) => PlayerPrefs.GetString(key);
     public static bool Shown(string name) => Engine.FindAny(name).activeInHierarchy;
+
+    /// <summary>Builds a track in the editor: the finish where the editor opens at (-40, -40), a
+    /// checkpoint with a booster on the piece at (-40, -30), and a wall at (-40, -50), saved under the title.</summary>
+    public static void MakeTrack(string title)
+    {
+        Game.Run("click Edit", "click MyLevels", "click BuildLevel", "frames 30", "press PieceCenter", "click 4",
+            "drag 1080 384 0 0", "press PieceCenter", "click 3",
+            "drag 1080 696 0 0", "press CheckPointButton", "press ModRight", "press Save", "type " + title, "press SaveTitle", "scene 3", "click MyLevels");
+    }
+
+    public static string Unique() => "T" + Guid.NewGuid().ToString("N").Substring(0, 8);
 }

@@ -5,17 +5,6 @@ using Xunit;
 
 public class LevelTests
 {
-    /// <summary>Builds a track in the editor: the finish where the editor opens at (-40, -40), a
-    /// checkpoint with a booster on the piece at (-40, -30), and a wall at (-40, -50), saved under the title.</summary>
-    public static void MakeTrack(string title)
-    {
-        Game.Run("click Edit", "click MyLevels", "click BuildLevel", "frames 30", "press PieceCenter", "click 4",
-            "drag 1080 384 0 0", "press PieceCenter", "click 3",
-            "drag 1080 696 0 0", "press CheckPointButton", "press ModRight", "press Save", "type " + title, "press SaveTitle", "scene 3", "click MyLevels");
-    }
-
-    public static string Unique() => "T" + Guid.NewGuid().ToString("N").Substring(0, 8);
-
     [Fact]
     public void LevelListCreatesBuildsPlaysAndDeletesOwnLevels()
     {
@@ -75,8 +64,8 @@ public class LevelTests
         Assert.True(Game.Shown("NoCheckpointMenu"));
         Game.Run("click NoCheckpointClose");
 
-        string title = Unique();
-        MakeTrack(title);
+        string title = Game.Unique();
+        Game.MakeTrack(title);
         Game.Run("click Upload");
         Assert.True(Game.Shown("UploadMenu"));
         Game.Run("click UploadYes", "frames 2");
@@ -95,10 +84,10 @@ public class LevelTests
     public void OnlineLevelsAreListedSortedSearchedAndPlayed()
     {
         Game.Start();
-        string first = Unique(), second = Unique();
+        string first = Game.Unique(), second = Game.Unique();
         foreach (string title in new[] { first, second })
         {
-            MakeTrack(title);
+            Game.MakeTrack(title);
             Game.Run("click Upload", "click UploadYes", "frames 2", "scene 3", "click MyLevels", "click Right", "click BuildLevel", "scene 3");
         }
         Game.Run("click OnlineLevels", "frames 15");

@@ -8,7 +8,7 @@ public class RaceTests
     static void Race(string title = "Loop")
     {
         Game.Start();
-        LevelTests.MakeTrack(title);
+        Game.MakeTrack(title);
         Game.Run("click TestLevel", "frames 20");
     }
 
@@ -95,9 +95,9 @@ public class RaceTests
     public void ScoresOfAnOnlineLevelAreListedAndBeatingAPlayersGhostEndsTheRace()
     {
         Game.Start();
-        string title = LevelTests.Unique();
+        string title = Game.Unique();
         Game.Run("type Alice", "press NameOk");
-        LevelTests.MakeTrack(title);
+        Game.MakeTrack(title);
         Game.Run("click Upload", "click UploadYes", "frames 2", "click LevelBack", "click LevelBack", "click OnlineLevels", "frames 15",
             "press SortSearch", "type " + title, "press SearchGo", "frames 15", "click PlayOnline", "frames 5");
         Assert.True(Game.Shown("NoScores"));
@@ -136,9 +136,9 @@ public class RaceTests
 
         Game.Run("press PauseButton", "press Home", "frames 2");
         Assert.Equal((4, 1f), (Application.loadedLevel, Time.timeScale));
-        string title = LevelTests.Unique();
+        string title = Game.Unique();
         Game.Run("scene 0", "type Carol", "press NameOk");
-        LevelTests.MakeTrack(title);
+        Game.MakeTrack(title);
         Game.Run("click Upload", "click UploadYes", "frames 2", "click LevelBack", "click LevelBack", "click OnlineLevels", "frames 15",
             "press SortSearch", "type " + title, "press SearchGo", "frames 15", "click PlayOnline", "frames 5", "press RaceAlone", "frames 20");
         string id = Game.Str("CurrentID");

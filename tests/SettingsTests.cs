@@ -48,7 +48,7 @@ public class SettingsTests
     public void CameraChoiceCyclesIsSavedAndTheFlipSignFacesIt()
     {
         Game.Start();
-        LevelTests.MakeTrack("Cams");
+        Game.MakeTrack("Cams");
         Game.Run("click TestLevel", "frames 2");
         Assert.True(Game.Shown("FollowCam"));
         Game.Run("press ChangeCamera");
@@ -90,7 +90,7 @@ public class SettingsTests
     public void CarEffectsFollowTheWheelsInputsAndContacts()
     {
         Game.Start();
-        LevelTests.MakeTrack("Fx");
+        Game.MakeTrack("Fx");
         Game.Run("click TestLevel", "frames 20");
         Transform tire = Engine.All<Rigidbody>().First(r => r.name == "TireFL" && r.gameObject.activeInHierarchy).transform;
         Transform arm = Game.Find<Transform>("ArmFL");
@@ -115,7 +115,7 @@ public class SettingsTests
         Assert.True(Game.Find<AudioSource>("TrackMaker").isPlaying);
         Assert.True(Game.Find<ParticleSystem>("Dust").particleCount >= 1);
         Game.Run("move Main -40 2.5 -42");
-        Main().velocity = new Vector3(0, 0, -12);
+        MainBody().velocity = new Vector3(0, 0, -12);
         CheckCollision check = Game.Find<CheckCollision>("TireFR");
         bool touched = false;
         for (int i = 0; i < 30; i++)
@@ -130,21 +130,21 @@ public class SettingsTests
         Assert.False(Game.Find<TrailRenderer>("Trail").enabled);
     }
 
-    static Rigidbody Main() => Game.Find<Rigidbody>("Main");
+    static Rigidbody MainBody() => Game.Find<Rigidbody>("Main");
 
     [Fact]
     public void CamerasFollowTheCarAndSeeThroughWhatIsInTheWay()
     {
         Game.Start();
-        LevelTests.MakeTrack("Cam");
+        Game.MakeTrack("Cam");
         Game.Run("click TestLevel", "frames 120");
         Transform cam = Game.Find<Transform>("FollowCam");
         Assert.Equal(new Vector3(-40, 9, -50), cam.position, new Near(0.5f));
-        Main().velocity = new Vector3(2, 0, 0);
+        MainBody().velocity = new Vector3(2, 0, 0);
         Game.Run("frames 1");
-        Assert.Equal(Main().transform.position + new Vector3(0.2f, 0, 0), Game.Find<Transform>("ShadowAnchor").position, new Near(0.01f));
+        Assert.Equal(MainBody().transform.position + new Vector3(0.2f, 0, 0), Game.Find<Transform>("ShadowAnchor").position, new Near(0.01f));
         Assert.Equal(0.05f, Game.Find<Transform>("Shadow").position.y, 3);
-        Main().velocity = Vector3.zero;
+        MainBody().velocity = Vector3.zero;
 
         Game.Run("move Main -40 1 -49", "frames 60");
         MeshRenderer wall = Engine.All<MeshRenderer>().First(r => r.name == "1x1Wall(Clone)");
@@ -160,7 +160,7 @@ public class SettingsTests
     public void TrackAndTestScriptsScrollSpinAndMeasure()
     {
         Game.Start();
-        LevelTests.MakeTrack("Spin");
+        Game.MakeTrack("Spin");
         Game.Run("click TestLevel", "frames 1");
         Material belt = Engine.All<TextureScroll>().First(t => t.gameObject.activeInHierarchy).renderer.materials[0];
         Game.Run("frames 60");
