@@ -252,7 +252,9 @@ namespace UnityEngine
     public static class Application
     {
         internal static string dataPath = Path.Combine(Path.GetTempPath(), "rcgame-data");
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        /// <summary>The machine's own: a desktop player.</summary>
+        public static RuntimePlatform platform =>
+            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static int loadedLevel { get; internal set; }
         public static int targetFrameRate { get; set; } = -1;
         public static string persistentDataPath => dataPath;
@@ -377,6 +379,5 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { store.ints[key] = value; Save(); }
         public static void SetFloat(string key, float value) { store.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { store.strings[key] = value; Save(); }
-        public static void DeleteAll() { store = new Store(); Save(); }
     }
 }
