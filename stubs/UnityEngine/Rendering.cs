@@ -237,11 +237,10 @@ namespace UnityEngine
         public void Emit(int count) => particleCount += count;
     }
 
+    /// <summary>No animation is drawn: playing and rewinding change nothing the scripts read.</summary>
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
-        public float time { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
-        public void Rewind() => time = 0;
+        public bool Play() => true;
+        public void Rewind() { }
     }
 }
