@@ -61,7 +61,7 @@ public static class Host
                 default: Console.WriteLine("Unknown command: " + w[0]); break;
             }
         }
-        catch (Exception e) when (e is NullReferenceException || e is FormatException || e is IndexOutOfRangeException)
+        catch (Exception e) when (e is NullReferenceException || e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
         {
             Console.WriteLine("Cannot do that: " + line);
         }

@@ -154,7 +154,7 @@ public static partial class Scenes
         editor.rimColorPicker = Picker("RimPicker", pickers.transform, 22.5f, -1, editor, uiCam);
 
         editor.share = Obj("Sharing").AddComponent<SharingSystem>();
-        editor.screenShotCam = Obj("ScreenShotCam", editCam.transform);
+        editor.screenShotCam = Cam("ScreenShotCam", null, new Vector3(20, 0, -10), Vector3.zero, false).gameObject;
         Hide(editor.screenShotCam, editCam, controls);
 
         GameObject namePanel = Obj("NamePanel");
@@ -217,6 +217,7 @@ public static partial class Scenes
         Screenshots shots = settings.AddComponent<Screenshots>();
         shots.supersize = 1;
         shots.filePath = "Screenshots";
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.persistentDataPath, shots.filePath));
         OpenUrl url = settings.AddComponent<OpenUrl>();
         url.httpURL = "https://rcgame.example/about";
         Button("Website", settings.transform, url.OpenURL);

@@ -52,6 +52,7 @@ public static partial class Scenes
         ReplaceHeightPiece bridgeRule = bridge.AddComponent<ReplaceHeightPiece>();
         bridgeRule.bridge = true;
         ReplaceHeightPiece loweredRule = lowered.AddComponent<ReplaceHeightPiece>();
+        loweredRule.bridge = true;
         loweredRule.keepBase = true;
         loweredRule.flatPiece = Part("FlatTop", lowered.transform, material);
         foreach (ReplaceHeightPiece rule in new[] { bridgeRule, loweredRule })

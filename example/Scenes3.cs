@@ -208,7 +208,12 @@ public static partial class Scenes
         timer.replaysystem = recorder;
         PlayReplay ghost = Obj("Ghost").AddComponent<PlayReplay>();
         recorder.replayer = ghost;
-        ghost.vehicles = Many(4, i => Obj("GhostChassis" + i, ghost.transform).transform);
+        ghost.vehicles = Many(4, i =>
+        {
+            GameObject chassis = Obj("GhostChassis" + i, ghost.transform);
+            Hide(chassis);
+            return chassis.transform;
+        });
         ghost.body = Obj("GhostBody", ghost.transform).AddComponent<MeshFilter>();
         ghost.spoiler = Obj("GhostSpoiler", ghost.transform).AddComponent<MeshFilter>();
         ghost.levelInfo = loader;

@@ -843,6 +843,7 @@ public class CarEditor : MonoBehaviour {
 			currentRim = PlayerPrefs.GetInt(currentCar + "rimType");
 
 			decalsChanged = true;
+			SetAllDecalIcons(false);
 			parseDecals();
 
 			SetStuff();
@@ -1105,6 +1106,7 @@ public class CarEditor : MonoBehaviour {
 		decalsParent.localPosition = new Vector3(-itemSepDis * currentDecalGroup, currentPos.y, currentPos.z);
 		groupsParent.gameObject.SetActive(true);
 		buyDecal.SetActive(false);
+		removeDecalsButton.SetActive(true);
 		removed = false;
 
 	}

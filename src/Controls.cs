@@ -200,9 +200,9 @@ public class Controls : MonoBehaviour
 		{
 			hub.targetRotation = Quaternion.Euler(new Vector3(0, 0, steeringAngle * axis2));
 		}
-		// Releasing steering from above 0.5 turns off the helpers for letOffResetTime seconds.
-		// Steering past 0.1 turns them back on sooner.
-		if(lastAxis > 0.5f && axis2 < 0.5f)
+		// Releasing steering from past 0.5 either way turns off the helpers for letOffResetTime
+		// seconds. Steering past 0.1 turns them back on sooner.
+		if(Mathf.Abs(lastAxis) > 0.5f && Mathf.Abs(axis2) < 0.5f)
 		{
 			Invoke("SetHelpers", letOffResetTime);
 			canHelp = false;

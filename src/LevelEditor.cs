@@ -618,7 +618,8 @@ public class LevelEditor : MonoBehaviour
 						// Jumping to a grid cell reuses the step functions by passing the
 						// difference from the current index.
 						int dif = val - currentType;
-						changePiece(dif);
+						if (dif != 0)
+							changePiece(dif);
                         pieceGrid.SetActive(false);
                     }
 					else
@@ -703,6 +704,7 @@ public class LevelEditor : MonoBehaviour
 		currentInfo = current.GetComponent<PieceInfo>();
 		currentInfo.pieceType = currentType;
 		currentInfo.number = pieceNumber;
+		currentInfo.modType = currentMod;
 		currentInfo.heightExtender = Instantiate(heightPiece, pos, Quaternion.Euler(Vector3.right * 270));
 		currentInfo.heightExtender.transform.parent = current.transform;
 		// A zero step snaps the new piece's height to the 0.1 grid and clamp range and stores it.
@@ -741,6 +743,7 @@ public class LevelEditor : MonoBehaviour
 		// Clamped to -1 through the last add-on index, so overshoot from a grid jump or a held
 		// arrow is harmless.
 		currentMod = Mathf.Clamp(currentMod, -1, modifierPieces[currentType].modifiers.Length - 1);
+		currentInfo.modType = currentMod;
 		if (currentInfo.mod != null)
 		{
 			Destroy(currentInfo.mod);
@@ -755,7 +758,6 @@ public class LevelEditor : MonoBehaviour
 			GameObject newMod = Instantiate(modifierPieces[currentType].modifiers[currentMod], pos, Quaternion.Euler(rot));
 			newMod.transform.parent = current.transform;
 			currentInfo.mod = newMod;
-			currentInfo.modType = currentMod;
 			Vector3 preScale = currentInfo.mod.transform.localScale;
 			currentInfo.mod.transform.localScale = new Vector3(preScale.x, preScale.y, previousScale);
 		}

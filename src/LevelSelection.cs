@@ -62,8 +62,6 @@ public class LevelSelection : MonoBehaviour {
 
 
 	void Start () {
-        PlayerPrefs.SetInt("PlayOrEdit", 1);
-
         if (PlayerPrefs.GetString("Level" + PlayerPrefs.GetInt("CurrentLevel")) == string.Empty)
         {
             PlayerPrefs.SetInt("PlayOrEdit", 1);

@@ -54,7 +54,7 @@ public class OnlineScores : MonoBehaviour {
 		
 		if (!string.IsNullOrEmpty(getHighScores.error)) { //if there is an error, tell us
 			print(getHighScores.error);
-			yield return null;
+			yield break;
 		}
 		
 		string[] Data = getHighScores.text.Split(":"[0]);

@@ -12,9 +12,8 @@ public class Screenshots : MonoBehaviour {
     void LateUpdate() {
         if (Input.GetKeyDown("k")) {
             int take = PlayerPrefs.GetInt("ScreenShot");
-            // supersize scales the output resolution. The backslash separator fits Windows paths
-            // only.
-            ScreenCapture.CaptureScreenshot(filePath + "\\Screenshot" + take + ".png", supersize);
+            // supersize scales the output resolution.
+            ScreenCapture.CaptureScreenshot(filePath + "/Screenshot" + take + ".png", supersize);
             PlayerPrefs.SetInt("ScreenShot", take + 1);
         }
     }

@@ -110,12 +110,12 @@ public class SeeThroughStuff : MonoBehaviour {
     }
 
     private void OnDisable() {
-        // Stops deferred restores by name, then queues fresh ones for every renderer still in the
-        // list.
+        // Stops deferred restores by name, then restores every renderer still in the list at once,
+        // since no coroutine runs on a disabled object.
         StopCoroutine("OffTrans");
         for (int i = 0; i < renderers.Length; i++) {
             if (renderers[i] != null) {
-                SetTrans(renderers[i], false);
+                renderers[i].material = mainMaterial;
             }
             renderers[i] = null;
         }

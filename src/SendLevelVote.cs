@@ -53,25 +53,26 @@ public class SendLevelVote : MonoBehaviour {
         if (!hasClicked) {
             if (PlayerPrefs.GetInt("Voted" + PlayerPrefs.GetString("CurrentID")) == 0) {
                 StartCoroutine(RateLevel(true, false));
+                hasClicked = true;
                 PlayerPrefs.SetString("UpVotedLevels", PlayerPrefs.GetString("UpVotedLevels") + "," + PlayerPrefs.GetString("CurrentID"));
             } else if (PlayerPrefs.GetInt("Voted" + PlayerPrefs.GetString("CurrentID")) == 2) {
                 StartCoroutine(RateLevel(true, true));
+                hasClicked = true;
                 PlayerPrefs.SetString("UpVotedLevels", PlayerPrefs.GetString("UpVotedLevels") + "," + PlayerPrefs.GetString("CurrentID"));
             } else {
                 gameObject.SetActive(false);
             }
         }
-        // Set even when no coroutine started, so later clicks are ignored until RateLevel clears
-        // it.
-        hasClicked = true;
     }
 
     public void VoteDown() {
         if (!hasClicked) {
             if (PlayerPrefs.GetInt("Voted" + PlayerPrefs.GetString("CurrentID")) == 0) {
                 StartCoroutine(RateLevel(false, false));
+                hasClicked = true;
             } else if (PlayerPrefs.GetInt("Voted" + PlayerPrefs.GetString("CurrentID")) == 1) {
                 StartCoroutine(RateLevel(false, true));
+                hasClicked = true;
             } else {
                 gameObject.SetActive(false);
             }
@@ -87,7 +88,6 @@ public class SendLevelVote : MonoBehaviour {
 
             PlayerPrefs.SetString("UpVotedLevels", update);
         }
-        hasClicked = true;
     }
 
     void Close() {

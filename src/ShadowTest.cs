@@ -17,19 +17,21 @@ public class ShadowTest : MonoBehaviour {
         Vector3 theLocation = Vector3.zero;
         Vector3 normal = Vector3.zero;
         RaycastHit hit;
-        // Casts 100 units down from both targets. A miss leaves zero in its place, so the average
-        // is then pulled toward the origin.
+        // Casts 100 units down from both targets and averages the hits.
+        int hits = 0;
         if (Physics.Raycast(target1.position, -Vector3.up, out hit, 100, layerMask)) {
             theLocation = hit.point;
             normal =  hit.normal;
+            hits++;
         }
         RaycastHit hit2;
         if (Physics.Raycast(target2.position, -Vector3.up, out hit2, 100, layerMask)) {
             theLocation = theLocation + hit2.point;
             normal = normal + hit2.normal;
+            hits++;
         }
-        theLocation = theLocation / 2;
-        normal = normal / 2;
+        theLocation = theLocation / Mathf.Max(hits, 1);
+        normal = normal / Mathf.Max(hits, 1);
 
         // If the ground under the middle is higher than the average, as on a crest, it is used
         // instead so the shadow does not sink into it.

@@ -38,6 +38,7 @@ public class GarageTests
     public void GarageBrowsesOwnedCarsThenSellsANewOneForTwelveGems()
     {
         Game.Start();
+        Game.Run("click Edit", "click MyLevels", "click BuildLevel", "scene 0");
         Game.Run("click Play", "frames 40", "press TypeRight");
         Assert.Equal(("Truck", 1), (Game.Text("CarType"), Game.Int("currentCar")));
         Game.Run("press TypeRight", "press TypeRight");
@@ -50,9 +51,11 @@ public class GarageTests
         Game.Run("press TypeLeft", "press TypeRight", "press TypeRight", "press BuyVehicle");
         Assert.True(Game.Shown("SelectCoinsMenu"));
         Assert.Equal(4, Game.Int("OwnedVehicles"));
-        Game.Run("press Back", "press TypeLeft");
-        Build.buttons["PlayCar"]();
-        Assert.Equal((3, 0, 3), (Application.loadedLevel, Game.Int("PlayOrEdit"), Game.Int("currentCar")));
+        Game.Run("press Back", "press TypeLeft", "press PlayCar", "frames 5");
+        Assert.True(Game.Shown("PlayMode"));
+        Assert.False(Game.Shown("BuildMode"));
+        Game.Run("click PlayLevel");
+        Assert.Equal((2, 3), (Application.loadedLevel, Game.Int("currentCar")));
     }
 
     [Fact]

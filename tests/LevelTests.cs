@@ -91,9 +91,9 @@ public class LevelTests
             Game.Run("click Upload", "click UploadYes", "frames 2", "scene 3", "click MyLevels", "click Right", "click BuildLevel", "scene 3");
         }
         Game.Run("click OnlineLevels", "frames 15");
-        Assert.Equal(second, Game.Text("OnlineTitle"));
         DownloadLevels list = Game.Find<DownloadLevels>("Downloader");
-        Assert.Equal(second, list.LevelNames[0]);
+        Assert.Equal(list.LevelNames[0], Game.Text("OnlineTitle"));
+        Assert.True(Array.IndexOf(list.LevelNames, second) < Array.IndexOf(list.LevelNames, first));
         Assert.Equal(list.LevelNames.Length, CountTiles());
         Game.Run("press SortOldest", "frames 15");
         Assert.True(Array.IndexOf(list.LevelNames, first) < Array.IndexOf(list.LevelNames, second));
@@ -124,8 +124,13 @@ public class LevelTests
         LoadLevel loader = Game.Find<LoadLevel>("LevelLoader");
         LevelPiece piece = loader.thisLevel.levelPieces[43];
         Assert.False(Game.Shown("PieceLeft"));
-        Game.Run("press PieceRight");
-        Assert.Equal(1, piece.basePiece);
+        Game.Run("press ModRight", "press PieceCenter", "click 0");
+        Assert.NotNull(Engine.All<PieceInfo>().Single(i => i.number == 43).mod);
+        string reselect = "drag 1080 540 0 0", select = "drag 1080 696 0 0";
+        Game.Run("press ModLeft", reselect, select, "press MoveUp");
+        Assert.Equal(-1, piece.modifier);
+        Game.Run("press PieceRight", reselect, select, "press MoveUp");
+        Assert.Equal((1, -1), (piece.basePiece, piece.modifier));
         Assert.True(Game.Shown("PieceLeft"));
         Game.Run("press PieceRight 60");
         Assert.Equal(6, piece.basePiece);

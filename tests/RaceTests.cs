@@ -153,9 +153,11 @@ public class RaceTests
         Game.Run("press Vote", "press VoteDown", "frames 2");
         Assert.False(Game.Shown("VoteMenu"));
         Assert.Equal((1, 1), (Game.Count("Rated: True"), Game.Count("Rated: False")));
+        Game.Run("press Vote", "press VoteUp", "frames 2");
+        Assert.Equal((1, 2), (Game.Int("Voted" + id), Game.Count("Rated: True")));
 
         Game.Run("scene 3", "click OnlineLevels", "frames 15", "press SortSearch", "type " + title, "press SearchGo", "frames 15");
-        Assert.Equal("-1", Game.Text("TileRating"));
+        Assert.Equal("1", Game.Text("TileRating"));
         PlayerPrefs.SetString("UpVotedLevels", ",9999");
         Game.Run("press SortMyFavorites", "frames 15");
         Assert.Empty(Game.Find<DownloadLevels>("Downloader").LevelNames);

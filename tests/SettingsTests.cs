@@ -37,7 +37,7 @@ public class SettingsTests
 
         Game.Run("key k", "key k");
         Assert.Equal(2, Game.Int("ScreenShot"));
-        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Screenshots\\Screenshot1.png")));
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Screenshots", "Screenshot1.png")));
         Game.Run("press Website");
         Assert.Contains("Open URL: https://rcgame.example/about", Game.Output.ToString());
         Assert.Equal(Game.Int("Coins").ToString(), Game.Text("CoinCounter"));
@@ -145,6 +145,8 @@ public class SettingsTests
         Assert.Equal(MainBody().transform.position + new Vector3(0.2f, 0, 0), Game.Find<Transform>("ShadowAnchor").position, new Near(0.01f));
         Assert.Equal(0.05f, Game.Find<Transform>("Shadow").position.y, 3);
         MainBody().velocity = Vector3.zero;
+        Game.Run("move Main 4.9 1 -40", "frames 2");
+        Assert.InRange(Game.Find<Transform>("Shadow").position.z, -41.5f, -39.5f);
 
         Game.Run("move Main -40 1 -49", "frames 60");
         MeshRenderer wall = Engine.All<MeshRenderer>().First(r => r.name == "1x1Wall(Clone)");

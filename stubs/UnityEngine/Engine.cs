@@ -227,10 +227,10 @@ namespace UnityEngine
         /// <summary>Destroys all but the kept objects, builds the scene, then tells every script it loaded.</summary>
         public static void LoadScene(int index)
         {
+            if (!scenes.TryGetValue(index, out var scene)) throw new ArgumentException("No scene " + index);
             foreach (GameObject go in objects.ToList())
                 if (go.transform._parent == null && !go.keepOnLoad) Kill(go);
             Application.loadedLevel = index;
-            if (!scenes.TryGetValue(index, out var scene)) throw new ArgumentException("No scene " + index);
             SceneState.activeName = scene.name;
             scene.build();
             foreach (MonoBehaviour mb in Live().ToList()) mb.SendMessageTo("OnLevelWasLoaded", index);

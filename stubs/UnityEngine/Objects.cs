@@ -33,12 +33,6 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.keepOnLoad = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            Transform t = (original as GameObject)?.transform ?? (original as Component).transform;
-            return Instantiate(original, t.position, t.rotation);
-        }
-
         /// <summary>Clones the whole hierarchy; references inside it point at the clone's own objects.</summary>
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
@@ -286,7 +280,6 @@ namespace UnityEngine
         /// <summary>Moves along the object's own axes.</summary>
         public void Translate(float x, float y, float z) => position += rotation * new Vector3(x, y, z);
         public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position, Vector3.up);
-        public void LookAt(Transform target) => LookAt(target.position);
     }
 
     public class RectTransform : Transform

@@ -93,14 +93,12 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Transform transform => collider?.transform;
     }
 
     public class Collision
     {
         public Vector3 relativeVelocity;
         public Collider collider;
-        public GameObject gameObject => collider.gameObject;
     }
 
     public static class Physics
