@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.UI;
 
 public class CarEditor : MonoBehaviour {
@@ -645,7 +646,7 @@ public class CarEditor : MonoBehaviour {
 
 	string ColToString(Color color)
 	{
-		string result = color.r + "," + color.g + "," + color.b;
+		string result = color.r.ToString(CultureInfo.InvariantCulture) + "," + color.g.ToString(CultureInfo.InvariantCulture) + "," + color.b.ToString(CultureInfo.InvariantCulture);
 
 		return result;
 	}
@@ -662,7 +663,7 @@ public class CarEditor : MonoBehaviour {
 		{
 			string[] cols = str.Split(',');
 			
-			result = new Color(float.Parse(cols[0]), float.Parse(cols[1]), float.Parse(cols[2]), 1);
+			result = new Color(float.Parse(cols[0], CultureInfo.InvariantCulture), float.Parse(cols[1], CultureInfo.InvariantCulture), float.Parse(cols[2], CultureInfo.InvariantCulture), 1);
 		}
 
 		return result;
@@ -1139,7 +1140,7 @@ public class CarEditor : MonoBehaviour {
 				groups.Add(int.Parse(temp[i]));
 				decals.Add(int.Parse(temp[i + 1]));
 				string[] rgb = temp[i + 2].Split(';');
-				decalColors.Add(new Vector3(float.Parse(rgb[0]), float.Parse(rgb[1]), float.Parse(rgb[2])));
+				decalColors.Add(new Vector3(float.Parse(rgb[0], CultureInfo.InvariantCulture), float.Parse(rgb[1], CultureInfo.InvariantCulture), float.Parse(rgb[2], CultureInfo.InvariantCulture)));
 			}
 		}
 
@@ -1313,7 +1314,7 @@ public class CarEditor : MonoBehaviour {
 				{
 					tempStr += ",";
 				}
-				tempStr += groups[i] + "," + decals[i] + "," + decalColors[i].x + ";" + decalColors[i].y + ";" + decalColors[i].z;
+				tempStr += groups[i] + "," + decals[i] + "," + decalColors[i].x.ToString(CultureInfo.InvariantCulture) + ";" + decalColors[i].y.ToString(CultureInfo.InvariantCulture) + ";" + decalColors[i].z.ToString(CultureInfo.InvariantCulture);
 			}
 			
 			PlayerPrefs.SetString(currentCar + "decalType", tempStr);

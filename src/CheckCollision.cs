@@ -3,7 +3,7 @@ using UnityEngine;
 public class CheckCollision : MonoBehaviour
 {
 	/// <summary>
-	/// Set when contact begins, then cleared by the next stay or exit callback.
+	/// Set when contact begins and while it lasts, cleared when it ends.
 	/// </summary>
 	public bool colliding;
 
@@ -13,7 +13,7 @@ public class CheckCollision : MonoBehaviour
 	}
 	void OnCollisionStay (Collision collider)
 	{
-		colliding = false;
+		colliding = true;
 	}
 	void OnCollisionExit (Collision collider)
 	{

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
+using System.Globalization;
 
 /// <summary>
 /// Track editor driver: selects placed pieces by raycast, swaps their base type and add-on,
@@ -111,9 +112,9 @@ public class LevelEditor : MonoBehaviour
             saveCamPos = saveCamPos.Replace("(",string.Empty);
             saveCamPos = saveCamPos.Replace(")", string.Empty);
             string[] splitPos = saveCamPos.Split(',');
-            // float.Parse uses the current culture, so the stored text must use the same decimal
-            // separator as the one it was written with.
-            editorCameraMover.position = new Vector3(float.Parse(splitPos[0]), editorCameraMover.position.y, float.Parse(splitPos[2]));
+            // Vector3.ToString writes '.' decimals whatever the device's culture, so they are read
+            // back the same way.
+            editorCameraMover.position = new Vector3(float.Parse(splitPos[0], CultureInfo.InvariantCulture), editorCameraMover.position.y, float.Parse(splitPos[2], CultureInfo.InvariantCulture));
         }
 
             // Delayed so the level pieces exist before the screen-centre raycast looks for one to
@@ -403,11 +404,11 @@ public class LevelEditor : MonoBehaviour
         }
         else if (button == levelTitleSave)
         {
-            // These separator characters are replaced with '\0' in the title before saving.
-            textInput.text = textInput.text.Replace(',','\0');
-            textInput.text = textInput.text.Replace(';', '\0');
-            textInput.text = textInput.text.Replace('.', '\0');
-            textInput.text = textInput.text.Replace('_', '\0');
+            // These separator characters are removed from the title before saving.
+            textInput.text = textInput.text.Replace(",", string.Empty);
+            textInput.text = textInput.text.Replace(";", string.Empty);
+            textInput.text = textInput.text.Replace(".", string.Empty);
+            textInput.text = textInput.text.Replace("_", string.Empty);
             levelLoader.thisLevel.title = textInput.text;
          
             levelLoader.SaveLevel();

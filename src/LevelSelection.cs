@@ -306,8 +306,8 @@ public class LevelSelection : MonoBehaviour {
                
                 SetArrows();
 
-				cantClick = false;
             }
+			cantClick = false;
         }
 	}
 

@@ -23,7 +23,7 @@ public class Position : MonoBehaviour {
 		Vector3 tPos = (wantedPosition + expectedPos) / 2;
 		thisTransform.position = Vector3.Lerp(thisTransform.position, tPos, Time.deltaTime * lerpSpeed);
 		thisTransform.position = new Vector3(Mathf.Clamp(thisTransform.position.x, -500, limit.x), thisTransform.position.y, Mathf.Clamp(thisTransform.position.z, -500, limit.z));	//clamp position
-		posDelta -= wantedPosition;
+		posDelta = wantedPosition - posDelta;
 		expectedPos = wantedPosition + posDelta;
 		posDelta = wantedPosition;
 

@@ -29,7 +29,7 @@ public class SeeThroughStuff : MonoBehaviour {
             if (Physics.Linecast(startPoint, target.position + Vector3.up * 0.3f, out hit, mask)) {
                 // Assumes every collider on the mask has a MeshRenderer.
                 mRenderer = hit.collider.GetComponent<MeshRenderer>();
-                if (mRenderer.material != transMaterial) {
+                if (mRenderer.sharedMaterial != transMaterial) {
                     SetTrans(mRenderer, true);
                 }
                 // There is no bound check; more obstacles in the line than renderers.Length will

@@ -67,6 +67,7 @@ public class SharingSystem : MonoBehaviour
 
         // encode the texture as a png
         imageBytes = tex.EncodeToPNG();
+        Destroy(tex);
 
         // create the path to the place to store the saved screenshot
         imagePath = Application.persistentDataPath + "/ShareImage.png";

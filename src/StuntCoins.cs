@@ -37,8 +37,8 @@ public class StuntCoins : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // The threshold is compared against the velocity component along the car's local y axis.
-        float turnRate = mainTrans.InverseTransformDirection(mainRigid.velocity).y;
+        // The threshold is compared against the sideways velocity, along the car's local x axis.
+        float turnRate = mainTrans.InverseTransformDirection(mainRigid.velocity).x;
         if ((turnRate > driftThreshold || turnRate < -driftThreshold) && !controls.jumping)   // Drifting
         {
             currentDrift += (Time.deltaTime * Mathf.Abs(turnRate) * driftPointMult);

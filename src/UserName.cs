@@ -24,10 +24,10 @@ public class UserName : MonoBehaviour
     }
     public void OnClick()
     {
-        textInput.text = textInput.text.Replace(',', '\0');
-        textInput.text = textInput.text.Replace(';', '\0');
-        textInput.text = textInput.text.Replace('.', '\0');
-        textInput.text = textInput.text.Replace('_', '\0');
+        textInput.text = textInput.text.Replace(",", string.Empty);
+        textInput.text = textInput.text.Replace(";", string.Empty);
+        textInput.text = textInput.text.Replace(".", string.Empty);
+        textInput.text = textInput.text.Replace("_", string.Empty);
         // Codes starting with '#' are only redeemed once a name is stored. Before that, '#...'
         // falls through and becomes the name.
         if (PlayerPrefs.GetString("UserName") != string.Empty && textInput.text.Length > 0 && textInput.text[0] == '#')

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -27,9 +28,13 @@ static class Game
             serverUp = true;
         }
         Engine.Reset();
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Engine.DataPath = Path.Combine(Path.GetTempPath(), "rcgame-test-" + Guid.NewGuid().ToString("N"));
         Restart();
     }
+
+    /// <summary>The device's culture writes decimals with a comma, until the next Start.</summary>
+    public static void UseCommaDecimals() => CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 
     /// <summary>Quits and starts again on the same save.</summary>
     public static void Restart()

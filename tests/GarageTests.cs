@@ -95,6 +95,7 @@ public class GarageTests
     public void DecalIsPreviewedBoughtRecolouredAndRemovedWithTwoPresses()
     {
         Game.Start();
+        Game.UseCommaDecimals();
         Game.Run("click Play", "frames 40", "press EditCar", "frames 5", "press DecalButton", "press DecalClick");
         Assert.True(Game.Shown("BuyDecal"));
         CombineTextures combiner = Game.Find<CombineTextures>("Textures");
@@ -139,7 +140,7 @@ public class GarageTests
         Assert.False(Game.Shown("NameBack"));
         Game.Run("press NameOk");
         Assert.True(Game.Shown("NamePanel"));
-        Game.Run("type BELVONO", "press NameOk", "type guess", "press NameOk");
+        Game.Run("type BELVONO", "press NameOk", "type gu_e.ss", "press NameOk");
         Assert.Equal("guess", Game.Str("UserName"));
         Assert.Equal(1, Game.Count("New Player success"));
         Game.Run("press NameButton", "type Belvono", "press NameOk", "type Nova123", "press NameOk");
@@ -156,6 +157,7 @@ public class GarageTests
     public void SavedDecalsAndColoursAreReadBackAndColourlessDecalsAreDropped()
     {
         Game.Start();
+        Game.UseCommaDecimals();
         PlayerPrefs.SetString("0decalType", "0,1,1;0;0,2,3,0;1;0");
         PlayerPrefs.SetString("0rimColor", "0.25,0.5,1");
         Game.Restart();

@@ -166,6 +166,7 @@ public class LevelTests
     public void SavingNeedsACheckpointAndAFinishAndTestDriveComesBackToTheSameView()
     {
         Game.Start();
+        Game.UseCommaDecimals();
         Game.Run("click Edit", "click MyLevels", "click BuildLevel", "frames 30", "press Save");
         Assert.True(Game.Shown("CheckpointWarning"));
         Game.Run("press CheckpointWarningClose", "press CheckPointButton", "press Save");
@@ -176,7 +177,7 @@ public class LevelTests
         Assert.True(Game.Shown("SaveMenu"));
         Game.Run("type My_Track.1", "press SaveTitle");
         LoadLevel loader = Game.Find<LoadLevel>("LevelLoader");
-        Assert.Equal("My\0Track\01", loader.thisLevel.title);
+        Assert.Equal("MyTrack1", loader.thisLevel.title);
         Assert.False(Game.Shown("SaveMenu"));
         Game.Run("drag 1080 540 300 0", "press TestDrive", "frames 5");
         Vector3 view = Game.Find<Transform>("CameraMover").position;
@@ -188,7 +189,7 @@ public class LevelTests
         Game.Run("press Resume", "frames 10", "press TestDrive", "frames 3");
         Assert.False(Game.Shown("RcCar"));
         Assert.Equal(view, Game.Find<Transform>("CameraMover").position);
-        Assert.Equal("My\0Track\01", Game.Find<LoadLevel>("LevelLoader").thisLevel.title);
+        Assert.Equal("MyTrack1", Game.Find<LoadLevel>("LevelLoader").thisLevel.title);
         Game.Run("press TestDrive", "press PauseButton", "press Home", "frames 2");
         Assert.Equal(3, Application.loadedLevel);
     }

@@ -124,7 +124,7 @@ public class SettingsTests
             touched |= check.colliding;
         }
         Assert.True(touched);
-        Assert.False(check.colliding);
+        Assert.True(check.colliding);
         Assert.True(Game.Find<TrailRenderer>("Trail").enabled);
         Game.Run("frames 150");
         Assert.False(Game.Find<TrailRenderer>("Trail").enabled);
