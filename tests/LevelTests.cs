@@ -166,7 +166,6 @@ public class LevelTests
     public void SavingNeedsACheckpointAndAFinishAndTestDriveComesBackToTheSameView()
     {
         Game.Start();
-        Game.UseCommaDecimals();
         Game.Run("click Edit", "click MyLevels", "click BuildLevel", "frames 30", "press Save");
         Assert.True(Game.Shown("CheckpointWarning"));
         Game.Run("press CheckpointWarningClose", "press CheckPointButton", "press Save");
