@@ -994,7 +994,7 @@ public class CarEditor : MonoBehaviour {
 		{
 			for(int i = 0; i < carParts.bodies.Length; i++)
 			{
-				GameObject spawned = Instantiate(bodyMesh.gameObject, bodiesParent.position, bodiesParent.rotation) as GameObject;
+				GameObject spawned = Instantiate(bodyMesh.gameObject, bodiesParent.position, bodiesParent.rotation);
 				spawned.GetComponent<MeshFilter>().mesh = carParts.bodies[i];
 				spawned.transform.parent = bodiesParent;
 				spawned.transform.localEulerAngles = new Vector3(90,-45,0);
@@ -1004,7 +1004,7 @@ public class CarEditor : MonoBehaviour {
 
 			for(int i = 0; i < carParts.rims.Length; i++)
 			{
-				GameObject spawned = Instantiate(rimFilters[0].gameObject, rimsParent.position, rimsParent.rotation) as GameObject;
+				GameObject spawned = Instantiate(rimFilters[0].gameObject, rimsParent.position, rimsParent.rotation);
 				spawned.GetComponent<MeshFilter>().mesh = carParts.rims[i];
 				spawned.transform.parent = rimsParent;
 				spawned.transform.localEulerAngles = new Vector3(-105,0,0);
@@ -1014,7 +1014,7 @@ public class CarEditor : MonoBehaviour {
 
 			for(int i = 0; i < carParts.spoilers.Length; i++)
 			{
-				GameObject spawned = Instantiate(spoilerPos.gameObject, spoilersParent.position, spoilersParent.rotation) as GameObject;
+				GameObject spawned = Instantiate(spoilerPos.gameObject, spoilersParent.position, spoilersParent.rotation);
 				spawned.GetComponent<MeshFilter>().mesh = carParts.spoilers[i];
 				spawned.transform.parent = spoilersParent;
 				spawned.transform.localEulerAngles = new Vector3(90,-45,0);
@@ -1024,7 +1024,7 @@ public class CarEditor : MonoBehaviour {
 
 			for(int i = 0; i < carParts.decals.Length; i++)
 			{
-				GameObject spawned = Instantiate(groupItem, decalsParent.position, decalsParent.rotation) as GameObject;
+				GameObject spawned = Instantiate(groupItem, decalsParent.position, decalsParent.rotation);
 				spawned.GetComponent<RawImage>().texture = carParts.decals[i].textures[0];
 				spawned.transform.parent = groupsParent;
 				spawned.transform.localEulerAngles = new Vector3(0,0,90);
@@ -1032,7 +1032,7 @@ public class CarEditor : MonoBehaviour {
 
 				for(int j = 0; j < carParts.decals[i].textures.Length; j++)
 				{
-					GameObject subSpawned = Instantiate(decalItem, decalsParent.position, decalsParent.rotation) as GameObject;
+					GameObject subSpawned = Instantiate(decalItem, decalsParent.position, decalsParent.rotation);
 					subSpawned.GetComponent<RawImage>().texture = carParts.decals[i].textures[j];
 					// Each group item's first child holds its decal list; GroupClick and DecalBack
 					// move that child out to decalListParent and back at sibling index 0.

@@ -36,8 +36,7 @@ public class CombineTextures : MonoBehaviour
         // least as long as groups.
         for (int i = 0; i < groups.Count; i++)
         {
-            var tex0 = tex1;
-            AddTex(tex0, groups[i], layers[i], colors[i]);
+            AddTex(tex1, groups[i], layers[i], colors[i]);
         }
     }
 
@@ -53,16 +52,16 @@ public class CombineTextures : MonoBehaviour
 
         for (var i = 0; i < data1.Length; ++i)
         {
-            if (((Color)data2[i]).a != 0)
+            if (data2[i].a != 0)
             {
                 var newColor = color;
-                if (((Color)data1[i]).a > 0)
+                if (data1[i].a > 0)
                 {
                     // Decal alpha weights the tint over the existing pixel: alpha 0.25 keeps 75%
                     // of the old colour. Fully transparent base pixels take the tint outright.
-                    newColor = Color.Lerp(color, (Color)data1[i], 1 - ((Color)data2[i]).a);
+                    newColor = Color.Lerp(color, data1[i], 1 - data2[i].a);
                 }
-                data1[i] = new Color(newColor.r, newColor.g, newColor.b, Mathf.Clamp01(((Color)data1[i]).a + ((Color)data2[i]).a));
+                data1[i] = new Color(newColor.r, newColor.g, newColor.b, Mathf.Clamp01(data1[i].a + data2[i].a));
             }
         }
 

@@ -25,7 +25,7 @@ public class CreateLeaderBoard : MonoBehaviour
 			{
 				// Row i sits i × seperationDistance below the start. Skipped empty scores leave
 				// gaps.
-				GameObject tile = (GameObject)Instantiate(baseTile, startPosition - (Vector3.up * seperationDistance * i), Quaternion.identity);
+				GameObject tile = Instantiate(baseTile, startPosition - (Vector3.up * seperationDistance * i), Quaternion.identity);
 				tile.transform.parent = baseTile.transform.parent;
 				LevelTile levTile = tile.GetComponent<LevelTile>();
 				levTile.Name.text = scoreDownloader.UserNames[i];

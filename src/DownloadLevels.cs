@@ -78,7 +78,7 @@ public class DownloadLevels : MonoBehaviour {
 		Vector3 startPosition = baseTile.transform.position;
 		baseTile.SetActive(true);
 		for (int i = 0; i < LevelNames.Length; i++) {
-			GameObject tile = (GameObject)Instantiate(baseTile, startPosition - (Vector3.up * seperationDistance * i), Quaternion.identity);
+			GameObject tile = Instantiate(baseTile, startPosition - (Vector3.up * seperationDistance * i), Quaternion.identity);
 			tile.transform.parent = baseTile.transform.parent;
 			LevelTile levTile = tile.GetComponent<LevelTile>();
 			levTile.Name.text = creators[i];

@@ -728,8 +728,6 @@ public class LevelEditor : MonoBehaviour
 
 		if (levelLoader.thisLevel.levelPieces[currentInfo.number].isCheckpoint)
 		{
-			Vector3 pos2 = current.transform.position;
-			Vector3 rot2 = current.transform.eulerAngles;
 			// Recreates the checkpoint marker that was destroyed along with the old piece.
 			GameObject cp = Instantiate(checkpointObject, pos, Quaternion.Euler(rot));
 			cp.transform.parent = current.transform;

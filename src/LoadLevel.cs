@@ -69,11 +69,11 @@ public class LoadLevel : MonoBehaviour
 
                 UID += string.Empty + temp + pieceType + modType + rotation + height + modXScale;
 
-                GameObject curPiece = (GameObject)Instantiate(editor.basePieces[pieceType], new Vector3(-i * tileSize, height, -j * tileSize), Quaternion.Euler(-90, 0, rotation));
+                GameObject curPiece = Instantiate(editor.basePieces[pieceType], new Vector3(-i * tileSize, height, -j * tileSize), Quaternion.Euler(-90, 0, rotation));
                 PieceInfo info = curPiece.GetComponent<PieceInfo>();
                 if (modType > -1 && editor.modifierPieces[pieceType].modifiers.Length > 0)
                 {
-                    GameObject curMod = (GameObject)Instantiate(editor.modifierPieces[pieceType].modifiers[modType], new Vector3(-i * tileSize, height, -j * tileSize), Quaternion.Euler(-90, 0, rotation));
+                    GameObject curMod = Instantiate(editor.modifierPieces[pieceType].modifiers[modType], new Vector3(-i * tileSize, height, -j * tileSize), Quaternion.Euler(-90, 0, rotation));
                     curMod.transform.parent = curPiece.transform;
                     info.mod = curMod;
                     Vector3 originalScale = curMod.transform.localScale;
@@ -82,14 +82,14 @@ public class LoadLevel : MonoBehaviour
                 //Special case for the checkpoint, border, and race start. Make them look nice by filling in the gaps.
                 if (thisLevel.levelPieces[CheckI(j > 0 ? temp - 1 : temp)].height < height || thisLevel.levelPieces[CheckI(j < gridSize - 1 ? temp + 1 : temp)].height < height || thisLevel.levelPieces[CheckI(temp - 10)].height < height || thisLevel.levelPieces[CheckI(temp + 10)].height < height || Application.loadedLevel == 1 || Application.loadedLevel == 3 || curPiece.GetComponent<ReplaceHeightPiece>())
                 {
-                    GameObject heightRect = (GameObject)Instantiate(editor.heightPiece, Vector3.zero, Quaternion.Euler(Vector3.right * 270));
+                    GameObject heightRect = Instantiate(editor.heightPiece, Vector3.zero, Quaternion.Euler(Vector3.right * 270));
                     heightRect.transform.parent = curPiece.transform;
                     heightRect.transform.localPosition = Vector3.zero;
                     info.heightExtender = heightRect;
                 }
                 if (thisLevel.levelPieces[temp].isCheckpoint)
                 {
-                    GameObject checkpoint = (GameObject)Instantiate(editor.checkpointObject, Vector3.zero, Quaternion.Euler(Vector3.right * 270));
+                    GameObject checkpoint = Instantiate(editor.checkpointObject, Vector3.zero, Quaternion.Euler(Vector3.right * 270));
                     checkpoint.transform.parent = curPiece.transform;
                     checkpoint.transform.localPosition = Vector3.zero;
                     checkpoint.transform.localEulerAngles = Vector3.zero;
@@ -124,7 +124,7 @@ public class LoadLevel : MonoBehaviour
         {
             for (int j = 0; j < gridSize; j++)
             {
-                GameObject curPiece = (GameObject)Instantiate(editor.basePieces[0], new Vector3(-i * tileSize, 0, -j * tileSize), Quaternion.Euler(-90, 0, 0));
+                GameObject curPiece = Instantiate(editor.basePieces[0], new Vector3(-i * tileSize, 0, -j * tileSize), Quaternion.Euler(-90, 0, 0));
                 PieceInfo info = curPiece.GetComponent<PieceInfo>();
                 info.number = temp;
                 info.modType = -1;
@@ -133,7 +133,7 @@ public class LoadLevel : MonoBehaviour
                 thisLevel.levelPieces[temp].modifier = -1;
 
                 //Make a height indication box
-                GameObject heightRect = (GameObject)Instantiate(editor.heightPiece, Vector3.zero, Quaternion.Euler(Vector3.right * 270));
+                GameObject heightRect = Instantiate(editor.heightPiece, Vector3.zero, Quaternion.Euler(Vector3.right * 270));
                 heightRect.transform.parent = curPiece.transform;
                 heightRect.transform.localPosition = Vector3.zero;
                 info.heightExtender = heightRect;

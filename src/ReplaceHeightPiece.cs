@@ -38,13 +38,13 @@ public class ReplaceHeightPiece : MonoBehaviour {
             Vector3 pos = info.heightExtender.transform.position;
             info.heightExtender.transform.position = new Vector3(pos.x, 0, pos.z);
             if (bridgePiece == null) {
-                bridgePiece = Instantiate(replacementExtension, info.heightExtender.transform.position, transform.rotation) as GameObject;
+                bridgePiece = Instantiate(replacementExtension, info.heightExtender.transform.position, transform.rotation);
             }
             bridgePiece.transform.position = info.heightExtender.transform.position;
             bridgePiece.transform.parent = info.heightExtender.transform.parent;
             bridgePiece.transform.localScale = new Vector3(1, 1, transform.position.y);
         } else if (!bridge && info.heightExtender != null) {
-            GameObject newExtension = Instantiate(replacementExtension, info.heightExtender.transform.position, info.heightExtender.transform.rotation) as GameObject;
+            GameObject newExtension = Instantiate(replacementExtension, info.heightExtender.transform.position, info.heightExtender.transform.rotation);
             newExtension.transform.parent = info.heightExtender.transform.parent;
             newExtension.transform.localScale = info.heightExtender.transform.localScale;
             Destroy(info.heightExtender);
@@ -56,7 +56,7 @@ public class ReplaceHeightPiece : MonoBehaviour {
         if (keepBase) {
             if (transform.position.y < 0) { 
                 if (info.heightExtender == null) {
-                    GameObject newExtension = Instantiate(replacementExtension, transform.position - Vector3.up, transform.rotation) as GameObject;
+                    GameObject newExtension = Instantiate(replacementExtension, transform.position - Vector3.up, transform.rotation);
                     info.heightExtender = newExtension;
                     newExtension.transform.parent = info.transform;
                     newExtension.transform.localScale = Vector3.one;
@@ -64,7 +64,7 @@ public class ReplaceHeightPiece : MonoBehaviour {
                 Vector3 pos = info.heightExtender.transform.position;
                 info.heightExtender.transform.position = new Vector3(pos.x, transform.position.y - 1, pos.z);
                 if (bridgePiece == null) {
-                    bridgePiece = Instantiate(replacementExtension, info.heightExtender.transform.position, transform.rotation) as GameObject;
+                    bridgePiece = Instantiate(replacementExtension, info.heightExtender.transform.position, transform.rotation);
                 }
                 bridgePiece.transform.position = info.heightExtender.transform.position;
                 bridgePiece.transform.parent = info.heightExtender.transform.parent;
