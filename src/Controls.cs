@@ -266,12 +266,9 @@ public class Controls : MonoBehaviour
 		Vector3 localAngularVelocity = transform.InverseTransformDirection(driftController.angularVelocity);
 		float angVel = localAngularVelocity.z;
 
-		float unitRot = (normalRotation.eulerAngles.y - 90) % 360;
-		if (unitRot < 0) unitRot += 360;
-
 		float mag = driftController.velocity.magnitude * cARSpeedMult;
 
-		float cCM = Quaternion.FromToRotation(Vector3.forward, mainRigidbody.velocity.normalized).eulerAngles.y;
+		float velocityHeading = Quaternion.FromToRotation(Vector3.forward, mainRigidbody.velocity.normalized).eulerAngles.y;
 
 		// Grows with steering and speed. With axis2 0.5, driftAmount 2 and speed 10, the result is
 		// 10 degrees.
@@ -314,14 +311,14 @@ public class Controls : MonoBehaviour
 
 		// The debug markers show the velocity heading, plus the drift angle once steering exceeds
 		// driftSens.
-		debugDirection.eulerAngles = Vector3.up * cCM;
+		debugDirection.eulerAngles = Vector3.up * velocityHeading;
 		if(Mathf.Abs(axis2) > driftSens)
 		{
-			debugDriftDirection.eulerAngles = Vector3.up * (cCM + driftAngle);
+			debugDriftDirection.eulerAngles = Vector3.up * (velocityHeading + driftAngle);
 		}
 		else
 		{
-			debugDriftDirection.eulerAngles = Vector3.up * cCM;
+			debugDriftDirection.eulerAngles = Vector3.up * velocityHeading;
 		}
 
 		mainRigidbody.AddRelativeTorque(Vector3.up * (throttleRotation * axis1));

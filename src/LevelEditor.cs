@@ -159,7 +159,7 @@ public class LevelEditor : MonoBehaviour
             // index times spacing centres the chosen one.
             pieceCam.position = new Vector3(displaySeperation * currentType, pieceCam.position.y, pieceCam.position.z);
             modCam.position = new Vector3(displaySeperation * currentMod, modCam.position.y, modCam.position.z);
-            instantiateModSiplays();
+            instantiateModDisplays();
             pieceLeft.SetActive(true);
             pieceRight.SetActive(true);
             if (currentType == 0)
@@ -201,7 +201,7 @@ public class LevelEditor : MonoBehaviour
 		}
 	}
 
-	void instantiateModSiplays()
+	void instantiateModDisplays()
 	{
 		modGrid.SetActive(true);
 		// Displays for the previous piece type are removed by tag before new ones are built, so
@@ -591,7 +591,7 @@ public class LevelEditor : MonoBehaviour
 					SetHightlights(true);
 					pieceCam.position = new Vector3(displaySeperation * currentType, pieceCam.position.y, pieceCam.position.z);
 					modCam.position = new Vector3(displaySeperation * currentMod, modCam.position.y, modCam.position.z);
-					instantiateModSiplays();
+					instantiateModDisplays();
 					pieceLeft.SetActive(true);
 					pieceRight.SetActive(true);
 					if (currentType == 0)
@@ -732,7 +732,7 @@ public class LevelEditor : MonoBehaviour
 			GameObject cp = Instantiate(checkpointObject, pos, Quaternion.Euler(rot));
 			cp.transform.parent = current.transform;
 		}
-		instantiateModSiplays();
+		instantiateModDisplays();
 	}
 
 	void changeModifier(int direction)

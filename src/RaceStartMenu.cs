@@ -46,7 +46,7 @@ public class RaceStartMenu : MonoBehaviour {
 	}
 	string ConvertTime(float input){
 		string minutes = Mathf.FloorToInt(input / 60).ToString();
-		string realMinutes = Mathf.FloorToInt(input % 60).ToString();
+		string seconds = Mathf.FloorToInt(input % 60).ToString();
 		string miliSeconds = "0";
 		if(input.ToString().Contains(".")){
 			miliSeconds = input.ToString().Split('.')[1];
@@ -54,7 +54,7 @@ public class RaceStartMenu : MonoBehaviour {
 		if(miliSeconds.Length > 3){
 			miliSeconds = miliSeconds.Substring(0, 3);
 		}
-		return  minutes + ":" + realMinutes + ":" + miliSeconds;
+		return  minutes + ":" + seconds + ":" + miliSeconds;
 	}
 	
 	public void Play(){

@@ -3,10 +3,10 @@ using UnityEngine;
 public class SetResolution : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
-        float y = Screen.width;
-        float x = Screen.height;
+        float width = Screen.width;
+        float height = Screen.height;
         // Width over height, so the aspect ratio is kept, e.g. 2400x1200 becomes 2160x1080.
-        float ratio = y / x;
+        float ratio = width / height;
         if (Screen.height > 1080) {
             int useWidth = Mathf.RoundToInt(1080f * ratio);
             Screen.SetResolution(useWidth, 1080, true);

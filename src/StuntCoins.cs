@@ -38,10 +38,10 @@ public class StuntCoins : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         // The threshold is compared against the sideways velocity, along the car's local x axis.
-        float turnRate = mainTrans.InverseTransformDirection(mainRigid.velocity).x;
-        if ((turnRate > driftThreshold || turnRate < -driftThreshold) && !controls.jumping)   // Drifting
+        float sideSpeed = mainTrans.InverseTransformDirection(mainRigid.velocity).x;
+        if ((sideSpeed > driftThreshold || sideSpeed < -driftThreshold) && !controls.jumping)   // Drifting
         {
-            currentDrift += (Time.deltaTime * Mathf.Abs(turnRate) * driftPointMult);
+            currentDrift += (Time.deltaTime * Mathf.Abs(sideSpeed) * driftPointMult);
             CancelInvoke("ClearText");
             textDisplay.SetActive(true);
             infoText.text = "Drift!";
