@@ -80,7 +80,7 @@ public class LoadLevel : MonoBehaviour
                     curMod.transform.localScale = new Vector3(originalScale.x, originalScale.y, modXScale);
                 }
                 //Special case for the checkpoint, border, and race start. Make them look nice by filling in the gaps.
-                if (thisLevel.levelPieces[CheckI(j > 0 ? temp - 1 : temp)].height < height || thisLevel.levelPieces[CheckI(j < gridSize - 1 ? temp + 1 : temp)].height < height || thisLevel.levelPieces[CheckI(temp - 10)].height < height || thisLevel.levelPieces[CheckI(temp + 10)].height < height || Application.loadedLevel == 1 || Application.loadedLevel == 3 || curPiece.GetComponent<ReplaceHeightPiece>())
+                if (thisLevel.levelPieces[CheckI(j > 0 ? temp - 1 : temp)].height < height || thisLevel.levelPieces[CheckI(j < gridSize - 1 ? temp + 1 : temp)].height < height || thisLevel.levelPieces[CheckI(temp - gridSize)].height < height || thisLevel.levelPieces[CheckI(temp + gridSize)].height < height || Application.loadedLevel == 1 || Application.loadedLevel == 3 || curPiece.GetComponent<ReplaceHeightPiece>())
                 {
                     GameObject heightRect = Instantiate(editor.heightPiece, Vector3.zero, Quaternion.Euler(Vector3.right * 270));
                     heightRect.transform.parent = curPiece.transform;

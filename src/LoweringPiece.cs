@@ -19,8 +19,8 @@ public class LoweringPiece : MonoBehaviour {
         float height = level.thisLevel.levelPieces[index].height;
         SetHeight(3, height - level.thisLevel.levelPieces[index - 1].height);
         SetHeight(1, height - level.thisLevel.levelPieces[index + 1].height);
-        SetHeight(0, height - level.thisLevel.levelPieces[index - 10].height);
-        SetHeight(2, height - level.thisLevel.levelPieces[index + 10].height);
+        SetHeight(0, height - level.thisLevel.levelPieces[index - level.gridSize].height);
+        SetHeight(2, height - level.thisLevel.levelPieces[index + level.gridSize].height);
             
     }
 
