@@ -37,8 +37,9 @@ public class StuntCoins : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // The threshold is compared against the sideways velocity, along the car's local x axis.
-        float sideSpeed = mainTrans.InverseTransformDirection(mainRigid.velocity).x;
+        // The threshold is compared against the sideways velocity. The car stands at -90 on x, so
+        // its local y lies flat across it.
+        float sideSpeed = mainTrans.InverseTransformDirection(mainRigid.velocity).y;
         if ((sideSpeed > driftThreshold || sideSpeed < -driftThreshold) && !controls.jumping)   // Drifting
         {
             currentDrift += (Time.deltaTime * Mathf.Abs(sideSpeed) * driftPointMult);

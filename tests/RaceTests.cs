@@ -169,10 +169,10 @@ public class RaceTests
         Race();
         StuntCoins stunts = Game.Find<StuntCoins>("Main");
         int start = Game.Int("Coins");
-        Main.velocity = Main.transform.up * 5;
+        Main.velocity = Main.transform.right * 5;
         Game.Run("frames 36");
         Assert.Equal("", Game.Find<TextMesh>("StuntInfo").text);
-        Main.velocity = Main.transform.right * 5;
+        Main.velocity = Main.transform.up * 5;
         Game.Run("frames 36");
         Assert.Equal("Drift!", Game.Find<TextMesh>("StuntInfo").text);
         Main.velocity = Vector3.zero;
